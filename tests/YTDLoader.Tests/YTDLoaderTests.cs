@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using GTA;
@@ -65,5 +66,13 @@ public class YTDLoaderTests
         }
         Assert.Contains("SelectiveFire: YTD Import Mem Address is Unkown.", output.ToString());
         Assert.Equal(count, Count());
+    }
+
+    [Fact]
+    public void TheEnhancedGameRegistersTheEnhancedYtd()
+    {
+        var game = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../game");
+        var mono = Process.Start(new ProcessStartInfo("mono", "GTA5_Enhanced.exe") { WorkingDirectory = game, RedirectStandardOutput = true, UseShellExecute = false });
+        Assert.Contains("scripts/SelectiveFire/YTD/Enhanced/SelectiveFire.ytd", mono.StandardOutput.ReadToEnd());
     }
 }

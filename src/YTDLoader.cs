@@ -13,7 +13,8 @@ namespace GTAO_MansionsInSP.Main.ManageMansion
     {
         public static bool IsGen9()
         {
-            return ((System.Diagnostics.Process)System.Diagnostics.Process.GetCurrentProcess()).ProcessName == "GTA5_Enhanced";
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.GetCurrentProcess())
+                return process.ProcessName == "GTA5_Enhanced";
         }
         bool _shouldDraw = false;
         Sprite _sprite = null;

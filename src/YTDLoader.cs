@@ -129,18 +129,15 @@ namespace GTAO_MansionsInSP.Main.ManageMansion
             }
 
 
-            string relativePath = IsGen9() ? "Enhanced" : "Legacy";
-
-
             if (IsGen9())
             {
                 // The enhanced edition takes an absolute path under the base directory; legacy
                 // takes a path relative to the game folder.
-                uint index1 = RegisterIndividualFile($"{AppDomain.CurrentDomain.BaseDirectory}/SelectiveFire/YTD/Enhanced/SelectiveFire.ytd", true, "SelectiveFire.ytd");
+                RegisterIndividualFile($"{AppDomain.CurrentDomain.BaseDirectory}/SelectiveFire/YTD/Enhanced/SelectiveFire.ytd", true, "SelectiveFire.ytd");
             }
             else
             {
-                uint index2 = RegisterIndividualFile($"scripts/SelectiveFire/YTD/Legacy/SelectiveFire.ytd", true, "SelectiveFire.ytd");
+                RegisterIndividualFile("scripts/SelectiveFire/YTD/Legacy/SelectiveFire.ytd", true, "SelectiveFire.ytd");
             }
 
 

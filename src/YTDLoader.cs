@@ -99,9 +99,9 @@ namespace GTAO_MansionsInSP.Main.ManageMansion
                 // The pattern starts at an E8 relative call; its 32-bit displacement at byte 1 is
                 // relative to the end of the 5-byte instruction, so target = pattern + disp + 5.
                 // Example: pattern at 0x1000, disp 0x200 gives 0x1205.
-                var offset = IntPtr.Add(patternAddress, *(int*)IntPtr.Add(patternAddress, 1));
-                offset = IntPtr.Add(offset, 5);
-                s_RegisterIndividualFile = Marshal.GetDelegateForFunctionPointer<RegisterIndividualFileDelegate>(offset);
+                var routineAddress = IntPtr.Add(patternAddress, *(int*)IntPtr.Add(patternAddress, 1));
+                routineAddress = IntPtr.Add(routineAddress, 5);
+                s_RegisterIndividualFile = Marshal.GetDelegateForFunctionPointer<RegisterIndividualFileDelegate>(routineAddress);
             }
             else
             {
